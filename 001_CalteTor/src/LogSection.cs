@@ -26,5 +26,6 @@ namespace CalteTor
 		DB,
 		Power,
 		Plugin,
+		_HEAP,
 	}
 }

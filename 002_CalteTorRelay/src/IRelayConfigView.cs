@@ -1,0 +1,8 @@
+using System.Waf.Applications;
+
+namespace CalteTor.Relay
+{
+    public interface IRelayConfigView : IView
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace CalteTor.Narrator
+{
+    public class FastestLap : Core.NarrationInfo
+    {
+    }
+}
