@@ -52,11 +52,12 @@ namespace CSCore.CoreAudioAPI
     public class MMDeviceEnumerator
     {
         static readonly MMDevice[] Devices = { new MMDevice("stand-in-output", "Stand-in output") };
-        readonly List<IMMNotificationClient> _clients = new List<IMMNotificationClient>();
 
+        /// <summary>
+        /// The stand-in device never changes, so the client is never called.
+        /// </summary>
         public void RegisterEndpointNotificationCallback(IMMNotificationClient client)
         {
-            _clients.Add(client);
         }
 
         public static MMDevice TryGetDefaultAudioEndpoint(DataFlow dataFlow, Role role)
