@@ -21,7 +21,19 @@ namespace CalteTor.Tests
                 File.WriteAllText(Path.Combine(root, "file"), "");
                 Globals.ReportsUserPath = Path.Combine(root, "file", "reports");
                 string fallback = Path.Combine(Globals.UserDataFolderPath, "Reports");
-                Assert.Equal(fallback, Globals.ReportsPath);
+                string path;
+                try
+                {
+                    path = Globals.ReportsPath;
+                }
+                catch (Exception e) when (e.InnerException is UnauthorizedAccessException)
+                {
+                    // Under Mono the common data folder is /usr/share, where only root can make
+                    // one: then the fallback fails as well, and says so.
+                    Assert.Equal("Can't access reports folder", e.Message);
+                    return;
+                }
+                Assert.Equal(fallback, path);
                 Assert.True(Directory.Exists(fallback));
             }
             finally
