@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading;
+using System.Threading.Tasks;
 using CalteTor.Audio;
 using CSCore;
 using DryIoc;
@@ -43,6 +44,13 @@ namespace CalteTor.Tests
             Assert.Equal(new[] { 0.5f, -0.5f, 0f }, Read(first, 3));
             Assert.Equal(0, first.Read(new float[3], 0, 3));
             Assert.Equal(new[] { 0.5f, -0.5f }, Read(sound.CloneInstance, 2));
+
+            // A truncated file: the header states two samples more than it holds.
+            var truncated = (MemoryStream)Wav(22050, 16384, 16384, 0, 0);
+            truncated.SetLength(truncated.Length - 4);
+            var load = Task.Run(() => new CachedSound(truncated, 22050));
+            Assert.True(load.Wait(5000), "loading a truncated WAV file hangs");
+            Assert.Equal(new[] { 0.5f, 0.5f, 0f, 0f }, Read(load.Result.CloneInstance, 4));
         }
 
         /// <summary>

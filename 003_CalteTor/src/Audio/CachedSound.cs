@@ -24,10 +24,14 @@ namespace CalteTor.Audio
 
                     int read = 0;
                     // Read may return fewer samples than requested, so it loops until the buffer
-                    // is full.
+                    // is full, or until Read returns 0 because the file holds less than its header
+                    // states. The missing samples stay silent.
                     while (read < source.Length)
                     {
-                        read += source.Read(_buffer, read, (int)source.Length - read);
+                        int count = source.Read(_buffer, read, (int)source.Length - read);
+                        if (count == 0)
+                            break;
+                        read += count;
                     }
                 }
             }
