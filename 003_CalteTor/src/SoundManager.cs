@@ -113,8 +113,16 @@ namespace CalteTor
             MMDeviceEnumerator enumerator = new MMDeviceEnumerator();
             enumerator.RegisterEndpointNotificationCallback(this);
 
-            // open in work thread
-            OpenDevice(enumerator);
+            // open in work thread. No dispatcher loop runs on this thread, so a failure here is
+            // logged and the worker goes on without output until the device changes.
+            try
+            {
+                OpenDevice(enumerator);
+            }
+            catch (System.Exception ex)
+            {
+                Log.ErrorException("SoundManager::OpenDevice", ex, LogSection.Sound);
+            }
 
             // Each wake-up handles one request. Shutdown is checked first, so cues still queued at
             // Terminate are dropped.
@@ -151,6 +159,9 @@ namespace CalteTor
                     Log.ErrorException("SoundManager::Dowork", ex, LogSection.Sound);
                 }
             }
+
+            enumerator.UnregisterEndpointNotificationCallback(this);
+            enumerator.Dispose();
         }
 
         private void LoadSounds()
@@ -219,6 +230,7 @@ namespace CalteTor
                 SoundDeviceList.Add(item);
 
                 Log.Trace(defaultAudioEndpoint.DeviceID + " DEFAULT", LogSection.General);
+                defaultAudioEndpoint.Dispose();
             }
 
             // Add all other devices
@@ -232,6 +244,7 @@ namespace CalteTor
                 SoundDeviceList.Add(item);
 
                 Log.Trace(device.DeviceID + " " + device.FriendlyName, LogSection.General);
+                device.Dispose();
             }
 
             return SoundDeviceList;

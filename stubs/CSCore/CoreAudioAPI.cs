@@ -1,6 +1,8 @@
 // Stand-in for CSCore's Windows Core Audio device API (see Sources.cs). The sound card is a device
 // and is not rebuilt: the enumerator offers one active stand-in output device, which is also the
-// default, and it never changes, so no notification is ever sent.
+// default, and it never changes, so no notification is ever sent. It holds no native object, so
+// Dispose has nothing to release.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using CSCore.Win32;
@@ -27,7 +29,7 @@ namespace CSCore.CoreAudioAPI
         Shared
     }
 
-    public class MMDevice
+    public class MMDevice : IDisposable
     {
         internal MMDevice(string id, string friendlyName)
         {
@@ -38,6 +40,7 @@ namespace CSCore.CoreAudioAPI
         public string DeviceID { get; }
         public string FriendlyName { get; }
         public DeviceState DeviceState => DeviceState.Active;
+        public void Dispose() { }
     }
 
     public interface IMMNotificationClient
@@ -49,7 +52,7 @@ namespace CSCore.CoreAudioAPI
         void OnPropertyValueChanged(string deviceId, PropertyKey key);
     }
 
-    public class MMDeviceEnumerator
+    public class MMDeviceEnumerator : IDisposable
     {
         static readonly MMDevice[] Devices = { new MMDevice("stand-in-output", "Stand-in output") };
 
@@ -59,6 +62,12 @@ namespace CSCore.CoreAudioAPI
         public void RegisterEndpointNotificationCallback(IMMNotificationClient client)
         {
         }
+
+        public void UnregisterEndpointNotificationCallback(IMMNotificationClient client)
+        {
+        }
+
+        public void Dispose() { }
 
         public static MMDevice TryGetDefaultAudioEndpoint(DataFlow dataFlow, Role role)
         {
