@@ -55,8 +55,14 @@ namespace CalteTor.Audio
 
         public long Position
         {
-            get;
-            set;
+            get
+            {
+                return _position;
+            }
+            set
+            {
+                _position = value;
+            }
         }
 
         public long Length
