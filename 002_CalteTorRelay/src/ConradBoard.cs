@@ -71,6 +71,9 @@ namespace CalteTor.Relay
                 {
                     case SerialData.Chars:
                         int readed = _port.BytesToRead;
+                        // A reply split after its first byte is read with the next byte's event.
+                        if (readed < 2)
+                            break;
                         byte[] executeBuffer = new byte[readed];
                         _port.Read(executeBuffer, 0, readed);
                         Log.Trace("Readed: " + readed, LogSection._HEAP);

@@ -108,17 +108,17 @@ namespace CalteTor.Relay
 
         private void OnHeatInfo(CalteTor.Core.HeatInfo heatState)
         {
-            _relayDispatcher.BeginInvoke(new Action(() =>{ _stateManager.OnHeatInfo(heatState); }));
+            _relayDispatcher?.BeginInvoke(new Action(() =>{ _stateManager.OnHeatInfo(heatState); }));
         }
 
         private void OnHeatTime(EverTime stateRemaining, EverTime heatElapsed, EverTime heatTotal)
         {
-            _relayDispatcher.BeginInvoke(new Action(() =>{ _stateManager.OnHeatTime(stateRemaining, heatElapsed, heatTotal); }));
+            _relayDispatcher?.BeginInvoke(new Action(() =>{ _stateManager.OnHeatTime(stateRemaining, heatElapsed, heatTotal); }));
         }
 
         private void OnNarration(CalteTor.Core.NarrationInfo info)
         {
-            _relayDispatcher.BeginInvoke(new Action(() => { _stateManager.OnNarration(info); }));
+            _relayDispatcher?.BeginInvoke(new Action(() => { _stateManager.OnNarration(info); }));
         }
     }
 }
