@@ -113,7 +113,7 @@ namespace CalteTor.Relay
                 send[0] = (byte)command;
                 send[1] = address;
                 send[2] = data;
-                send[3] = (byte)((byte)send[0] ^ (byte)send[1] ^ (byte)send[2]);
+                send[3] = (byte)(send[0] ^ send[1] ^ send[2]);
                 _port.Write(send, 0, send.Length);
                 Thread.Sleep(delay * 8 + 10);
             }

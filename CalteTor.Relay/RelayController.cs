@@ -45,8 +45,7 @@ namespace CalteTor.Relay
             _relayTimer.Start();
             for (int i = 0; i < _channels.Length; i++)
             {
-                ChannelConfig n = new ChannelConfig();
-                _channels[i] = n;
+                _channels[i] = new ChannelConfig();
             }
             _timedChannels = new HashSet<int>();
             _toRemove = new List<int>();

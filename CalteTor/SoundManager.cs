@@ -390,7 +390,7 @@ namespace CalteTor
             ChkM();
             // Maps 0..100 to a gain of 0..1. For example, 75 becomes 0.75. The new gain applies
             // only to cues added after the change.
-            mVolumes[(int)sound] = (float)(volume / 100.0f);
+            mVolumes[(int)sound] = volume / 100.0f;
         }
 
 
