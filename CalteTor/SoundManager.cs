@@ -49,7 +49,7 @@ namespace CalteTor
         /// Starts at zero, so the worker blocks until something releases it. Each release wakes the
         /// worker for exactly one unit of work.
         /// </summary>
-        readonly Semaphore _mutex = new Semaphore(0, 500);
+        readonly Semaphore _mutex = new Semaphore(0, MAX_ITEMS);
 
         /// <summary>
         /// Every cue file must be 22050 Hz mono. SimpleMixer.AddSource rejects sources whose rate
