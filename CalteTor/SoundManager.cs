@@ -49,7 +49,7 @@ namespace CalteTor
         /// Starts at zero, so the worker blocks until something releases it. Each release wakes the
         /// worker for exactly one unit of work.
         /// </summary>
-        readonly Semaphore _mutex = new Semaphore(0, MAX_ITEMS);
+        readonly Semaphore _semaphore = new Semaphore(0, MAX_ITEMS);
 
         /// <summary>
         /// Every cue file must be 22050 Hz mono. SimpleMixer.AddSource rejects sources whose rate
@@ -86,15 +86,15 @@ namespace CalteTor
 
         public void Dispose()
         {
-            if (_mutex != null)
-                _mutex.Dispose();
+            if (_semaphore != null)
+                _semaphore.Dispose();
         }
 
         public void Terminate()
         {
             ChkM();
             _shutdown = true;
-            _mutex.Release();
+            _semaphore.Release();
         }
 
         void DoWork()
@@ -126,7 +126,7 @@ namespace CalteTor
 
             // Each wake-up handles one request. Shutdown is checked first, so cues still queued at
             // Terminate are dropped.
-            while (_mutex.WaitOne())
+            while (_semaphore.WaitOne())
             {
                 try
                 {
@@ -270,7 +270,7 @@ namespace CalteTor
                     Log.Warning("Set Device: " + val, LogSection.General);
                     _changeDevice = true;
                     // The flag is read by the worker, which reopens the output on its own thread.
-                    _mutex.Release(); // trigger work event
+                    _semaphore.Release(); // trigger work event
                 }
             }
         }
@@ -289,7 +289,7 @@ namespace CalteTor
                 _toPlay.Enqueue(sound);
                 // One release per enqueued cue keeps the semaphore count equal to the pending
                 // work.
-                _mutex.Release();
+                _semaphore.Release();
             }
         }
 
