@@ -175,7 +175,7 @@ namespace CalteTor
 			{
 				// The section name is the logger name, so it shows in the ${logger} field and lets
 				// WpfTarget spot "Voice".
-				NLog.Logger n = NLog.LogManager.GetLogger(section.ToString());
+				NLog.Logger logger = NLog.LogManager.GetLogger(section.ToString());
 
 				// An AggregateException wrapping exactly one exception is unwrapped so that the
 				// inner exception is logged.
@@ -193,10 +193,10 @@ namespace CalteTor
 				switch (level)
 				{
 					case LogLevel.Warning:
-						n.Warn(e, message);
+						logger.Warn(e, message);
 						break;
 					case LogLevel.Error:
-						n.Error(e, message);
+						logger.Error(e, message);
 						break;
 				}
 			}
@@ -216,27 +216,27 @@ namespace CalteTor
 
 			try 
 			{ 
-				NLog.Logger n = NLog.LogManager.GetLogger(section.ToString());
+				NLog.Logger logger = NLog.LogManager.GetLogger(section.ToString());
 
 				switch (level)
 				{
 					case LogLevel.Trace:
-						n.Trace(message);
+						logger.Trace(message);
 						break;
 					case LogLevel.Dialog:
-						n.Debug(message);
+						logger.Debug(message);
 						break;
 					case LogLevel.Info:
-						n.Info(message);
+						logger.Info(message);
 						break;
 					case LogLevel.Warning:
-						n.Warn(message);
+						logger.Warn(message);
 						break;
 					case LogLevel.Error:
-						n.Error(message);
+						logger.Error(message);
 						break;
 					case LogLevel.Fatal:
-						n.Fatal(message);
+						logger.Fatal(message);
 						break;
 				}
 			}

@@ -11,13 +11,13 @@ namespace CalteTor.Audio
     class CachedSoundInstance : ISampleSource
     {
         private float[] _buffer;
-        private WaveFormat _source;
+        private WaveFormat _waveFormat;
         private long _position;
 
-        public CachedSoundInstance(float[] buffer, WaveFormat source)
+        public CachedSoundInstance(float[] buffer, WaveFormat waveFormat)
         {
             _buffer = buffer;
-            _source = source;
+            _waveFormat = waveFormat;
         }
 
         public int Read(float[] buffer, int offset, int count)
@@ -49,7 +49,7 @@ namespace CalteTor.Audio
         {
             get
             {
-                return _source;
+                return _waveFormat;
             }
         }
 
