@@ -168,13 +168,13 @@ namespace CalteTor
         {
             ChkM();
 
-            // The order must match the Sound enum values, because Play_Internal indexes this array
-            // by (int)sound.
-            mSounds[0] = new CachedSound(Resources.count, FREQ);
-            mSounds[1] = new CachedSound(Resources.counthead, FREQ);
-            mSounds[2] = new CachedSound(Resources.start, FREQ);
-            mSounds[3] = new CachedSound(Resources.finish, FREQ);
-            mSounds[4] = new CachedSound(Resources.badtrans, FREQ);
+            // Each cue is stored at its Sound value, because Play_Internal indexes this array by
+            // (int)sound.
+            mSounds[(int)Sound.Passing] = new CachedSound(Resources.count, FREQ);
+            mSounds[(int)Sound.HeadPassing] = new CachedSound(Resources.counthead, FREQ);
+            mSounds[(int)Sound.StartRace] = new CachedSound(Resources.start, FREQ);
+            mSounds[(int)Sound.EndRace] = new CachedSound(Resources.finish, FREQ);
+            mSounds[(int)Sound.Error] = new CachedSound(Resources.badtrans, FREQ);
         }
 
         public void OnDeviceStateChanged(string deviceId, DeviceState newState)
